@@ -119,7 +119,7 @@ public class GameTests
     }
 
     [Fact]
-    public void HoldingFire1ReelsTheStrandInFasterToNoLessThanAndReleaseEndsIt()
+    public void HoldingFire1ReelsTheStrandInFasterToNoLessThanAMinimumAndReleaseEndsIt()
     {
         Load("MainScene");
         Play("Fire1", "Fire1", "Fire1");
