@@ -116,6 +116,9 @@ public class GameTests
         Play("Vertical=-1");
         Assert.Equal("Raycast hit nothing!?!\n", Play("Fire1"));
         Assert.Empty(Strands());
+        Scenes.pieces[0].transform.localScale = new Vector3(2, 2, 1);
+        Play("Vertical=1", "Fire1");
+        Assert.Equal(Scenes.spincent.transform.localPosition.y, Strands().Single().GetComponent<SpringJoint2D>().connectedAnchor.y);
     }
 
     [Fact]

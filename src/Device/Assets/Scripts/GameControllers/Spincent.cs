@@ -147,7 +147,7 @@ public class Spincent : MonoBehaviour
 
                 // Connect to the parent of Spincent because Spincent will soon de-parent itself from the canvas (see OnTriggerEnter2D())
                 spincentJoint.connectedBody = transform.parent.transform.GetComponent<Rigidbody2D>();
-                spincentJoint.connectedAnchor = new Vector2(transform.localPosition.x, transform.localPosition.y) / transform.parent.transform.lossyScale.x;
+                spincentJoint.connectedAnchor = new Vector2(transform.localPosition.x, transform.localPosition.y);
 
                 // Decrease the max distance for the joint otherwise there will be a momentary pop frame
                 spincentJoint.autoConfigureDistance = false;
