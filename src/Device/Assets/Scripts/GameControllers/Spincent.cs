@@ -171,7 +171,7 @@ public class Spincent : MonoBehaviour
 
                 strandJoint.dampingRatio = 2;
 
-                Instantiate(strandCap, (Vector3)hit.point, transform.rotation * Quaternion.Euler(0, 0, 180)).transform.parent = hit.transform;
+                Instantiate(strandCap, hit.point, transform.rotation * Quaternion.Euler(0, 0, 180)).transform.parent = hit.transform;
                 playNextShot();
                 soundbox.PlayOneShot(webSplat);
                 soundbox.PlayOneShot(webRetract);
